@@ -86,7 +86,6 @@ namespace logoff_ez
                 if (hServer != IntPtr.Zero)
                 {
                     WTSCloseServer(hServer);
-                    hServer = IntPtr.Zero;
                 }
             }
         }
